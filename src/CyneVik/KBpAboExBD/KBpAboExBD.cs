@@ -1,0 +1,622 @@
+using System;
+using System.Runtime.InteropServices;
+using Midas;
+using KBpAboExBD.ServiceReference;
+using System.ServiceModel;
+using KactusDiscovery;
+
+namespace KBpAboExBD
+{
+    [Guid("766690EA-4E5D-4276-B900-CEC6D7F4FF9D")]
+    [ComVisible(true)]
+    public interface IKBpAboEx
+    {
+        void Set_Appserver(string valueA, string valueB);
+
+        int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
+
+        int Generic(object pDataIN, out object pDataOUT);
+
+        DateTime BuscarFechaServidor();
+
+        void ActualizarSalidas(string pStCodProg);
+
+        void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT);
+
+        int GenerarRMT(object pDataIN);
+
+        void AsignaEmpresa(object pDataIN);
+
+        int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError);
+
+        int Progreso(Object pDataIn, out object pDataOut, out string pStError);
+
+        int Procesar(object pDataIn, out object pDataOut, out string pStError);
+        
+    }
+
+    [Guid("0126B453-5E5E-468E-AE1A-FDB444B13D65")]
+    [ComVisible(true)]
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    [ProgId("KBpAboExBD.KBpAboEx")]
+    public class KBpAboEx : IKBpAboEx, IDisposable, Midas.IAppServer
+    {
+        private IKBpAboExWCF com;
+        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        object g_data_in;
+        object g_data_out;
+        string g_Txterror;
+        string g_valueA;
+        string g_valueB;
+
+        public KBpAboEx()
+        {
+        }
+
+        private void InicializaServer()
+        {
+            Set_Appserver(g_valueA, g_valueB);
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            {
+                throw new COMException(g_Txterror);
+            }
+        }
+
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            g_valueA = valueA;
+            g_valueB = valueB;
+            ServiceWrapper<IKBpAboExWCF> client = new ServiceWrapper<IKBpAboExWCF>(valueA, valueB);
+            this.com = client.Channel;
+        }
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            try
+            {
+                object obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj == null)
+                    return DBNull.Value;
+                else
+                    return obj;
+            }
+            catch (FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                object obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj == null)
+                    return DBNull.Value;
+                else
+                    return obj;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                object obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj == null)
+                    return DBNull.Value;
+                else
+                    return obj;
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+        }
+
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            object[] pObj;
+
+            if (CommandText == null)
+                CommandText = "";
+
+            if (Params is DBNull)
+                Params = "";
+
+            if (Params is object[] && !(Params is DBNull))
+                pObj = (object[])Params;
+            else
+            {
+                pObj = new object[1];
+                pObj[0] = Params;
+            }
+
+            try
+            {
+                object oObj;
+                oObj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pObj, ref OwnerData);
+                Params = "";
+
+                return oObj;
+            }
+            catch (FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                object oObj;
+                oObj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pObj, ref OwnerData);
+                Params = "";
+                return oObj;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                object oObj;
+                oObj = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pObj, ref OwnerData);
+                Params = "";
+                return oObj;
+            }
+            catch (Exception e)
+            {
+                throw new COMException(e.GetType().FullName + e.Message);
+            }
+
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] pObj;
+            if (!(Data is DBNull))
+                pObj = (object[])Data;
+            else
+            {
+                pObj = new object[1];
+                pObj[0] = "";
+            }
+
+            try
+            {
+                return this.com.AS_DataRequest(ProviderName, pObj);
+            }
+            catch (FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return this.com.AS_DataRequest(ProviderName, pObj);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + y.Message);
+            }
+        }
+
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return this.com.AS_GetProviderNames();
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return this.com.AS_GetProviderNames();
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + y.Message);
+            }
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + y.Message);
+            }
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType,ref OwnerData);
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + Message );
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + y.Message);
+            }
+        }
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+
+            try
+            {
+                this.com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }
+            catch (FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                throw new COMException(ComEx.Message);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + Message );
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + y.Message);
+            }
+        }
+
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                g_data_in = p_data_in;
+                var pObj2 = (Object[])p_data_in;
+                Object[] pObj3;
+                int result = this.com.ProgramLogin(pObj2, out pObj3, out p_txtError);
+                p_data_out = pObj3;
+                return result;
+            }
+            catch (FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                p_data_out = 0;
+                p_txtError = ComEx.Message;
+                return 0;
+            }
+            catch (TimeoutException forgotten)
+            {
+                p_data_out = 0;
+                p_txtError = forgotten.Message;
+                return 0;
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.Message);
+            }
+        }
+
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] pObj;
+            if (pDataIN is DBNull)
+            {
+                pObj = new object[1];
+                pObj[0] = "";
+            }
+            else
+                pObj = (object[])pDataIN;
+
+            try
+            {
+                object[] pObj1;
+                int intRes = this.com.Generic(pObj, out pObj1);
+                pDataOUT = pObj1;
+                return intRes;
+            }
+            catch (FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                throw new COMException(ComEx.GetType().FullName + Message);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + y.Message);
+            }
+        }
+
+        public DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                return this.com.BuscarFechaServidor();
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                throw new COMException(ComEx.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + "  " + y.Message);
+            }
+        }
+
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                this.com.ActualizarSalidas(pStCodProg);
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                throw new COMException(ComEx.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + "  " + y.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                var pObj = (Object[])pArrPrograma;
+                Object[] pObj2;
+                this.com.BuscarPathProgramaArreglo(pObj, pStParams, pStTipUsua, pStCodUsua, out pObj2);
+                pDataOUT = pObj2;
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                throw new COMException(ComEx.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + "  " + y.Message);
+            }
+        }
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                var pObj = (Object[])pDataIN;
+                int intOk = this.com.GenerarRMT(pObj);
+                return intOk;
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                throw new COMException(ComEx.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + "  " + y.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                var pObj = (Object[])pDataIN;
+                this.com.AsignaEmpresa(pObj);
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                throw new COMException(ComEx.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException forgotten)
+            {
+                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + "  " + y.Message);
+            }
+        }
+
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            try
+            {
+                var pObj = (Object[])pDataIN;
+                Object[] pObj2;
+                int result = this.com.EjecutarSQL(pObj, out pObj2, out pStError);
+                pDataOUT = pObj2;
+                return result;
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                var pObj = (Object[])pDataIN;
+                Object[] pObj2;
+                int result = this.com.EjecutarSQL(pObj, out pObj2, out pStError);
+                pDataOUT = pObj2;
+                return result;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                var pObj = (Object[])pDataIN;
+                Object[] pObj2;
+                int result = this.com.EjecutarSQL(pObj, out pObj2, out pStError);
+                pDataOUT = pObj2;
+                return result;
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + "  " + y.Message);
+            }
+        }
+
+        public int Progreso(Object pDataIn, out object pDataOut, out string pStError)
+        {
+            try
+            {
+                var pObj = (Object[])pDataIn;
+                Object[] pObj2;
+                int result = this.com.Progreso(pObj, out pObj2, out pStError);
+                pDataOut = pObj2;
+                return result;
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException)
+            {
+                InicializaServer();
+                var pObj = (Object[])pDataIn;
+                Object[] pObj2;
+                int result = this.com.Progreso(pObj, out pObj2, out pStError);
+                pDataOut = pObj2;
+                return result;
+            }
+            catch (TimeoutException)
+            {
+                InicializaServer();
+                var pObj = (Object[])pDataIn;
+                Object[] pObj2;
+                int result = this.com.Progreso(pObj, out pObj2, out pStError);
+                pDataOut = pObj2;
+                return result;
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + "  " + y.Message);
+            }
+        }
+
+        public int Procesar(object pDataIn, out object pDataOut, out string pStError)
+        {
+            try
+            {
+                var pObj = (Object[])pDataIn;
+                Object[] pObj2;
+                int result = this.com.Procesar(pObj, out pObj2, out pStError);
+                pDataOut = pObj2;
+                return result;
+            }
+            catch (System.ServiceModel.FaultException fault)
+            {
+                throw new COMException(fault.Message);
+            }
+            catch (CommunicationException ComEx)
+            {
+                pDataOut = 0;
+                pStError = ComEx.Message;
+                return 0;
+            }
+            catch (TimeoutException forgotten)
+            {
+                pDataOut = 0;
+                pStError = forgotten.Message;
+                return 0;
+            }
+            catch (System.Exception y)
+            {
+                throw new COMException(y.GetType().FullName + "  " + y.Message);
+            }
+        }
+
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+        }
+
+        public void Dispose()
+        {
+            if (this.com != null)
+            {
+                if (((IClientChannel)(this.com)).State == CommunicationState.Faulted)
+                {
+                    ((IClientChannel)(this.com)).Abort();
+                }
+                else
+                {
+                    ((IClientChannel)(this.com)).Close();
+                }
+            }
+        }
+    }
+}
