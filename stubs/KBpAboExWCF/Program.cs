@@ -49,6 +49,15 @@ namespace KBpAboExWCF
             return joined;
         }
 
+        /// <summary>Prints the call and answers with the data as sent, its length and no error.</summary>
+        static int Answer(string operation, object[] dataIn, out object[] dataOut, out string error)
+        {
+            Log(operation, dataIn);
+            dataOut = dataIn;
+            error = "";
+            return dataIn.Length;
+        }
+
         void Serve(string providerName)
         {
             if (!providers.Contains(providerName))
@@ -154,26 +163,17 @@ namespace KBpAboExWCF
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Log("EjecutarSQL", pDataIN);
-            pDataOUT = pDataIN;
-            pStError = "";
-            return pDataIN.Length;
+            return Answer("EjecutarSQL", pDataIN, out pDataOUT, out pStError);
         }
 
         public int Progreso(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            Log("Progreso", pDataIn);
-            pDataOut = pDataIn;
-            pStError = "";
-            return pDataIn.Length;
+            return Answer("Progreso", pDataIn, out pDataOut, out pStError);
         }
 
         public int Procesar(object[] pDataIn, out object[] pDataOut, out string pStError)
         {
-            Log("Procesar", pDataIn);
-            pDataOut = pDataIn;
-            pStError = "";
-            return pDataIn.Length;
+            return Answer("Procesar", pDataIn, out pDataOut, out pStError);
         }
     }
 }
