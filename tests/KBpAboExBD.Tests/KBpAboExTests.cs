@@ -187,13 +187,20 @@ public class KBpAboExTests : IDisposable
     }
 
     [Fact]
-    public void RetryingCalls_ThrowTheServiceTextWhenTheLoginAgainIsRefused()
+    public void RetryingCalls_ThrowWhenTheLoginAgainIsRefusedOrItsConnectionIsLost()
     {
         object data;
         string error;
         server.ProgramLogin(new object[] { "" }, out data, out error);
         RestartHost();
         Assert.Equal("Usuario no informado", Assert.Throws<COMException>(() => server.Progreso(new object[] { "q" }, out data, out error)).Message);
+        // in the host's place a listener that drops each connection: the login again is lost
+        host.Close();
+        var listener = new TcpListener(IPAddress.Loopback, port);
+        listener.Start();
+        listener.AcceptTcpClientAsync().ContinueWith(accepted => accepted.Result.Close());
+        Assert.Throws<COMException>(() => server.Progreso(new object[] { "q" }, out data, out error));
+        listener.Stop();
     }
 
     [Fact]
