@@ -97,6 +97,9 @@ public class KBpAboExTests : IDisposable
         Assert.Equal(0, errorCount);
         server.AS_Execute("dmNomina", "update", ref parameters, ref owner);
         Assert.Contains("AS_Execute(dmNomina|update|p|own)", calls.ToString());
+        // an update that timed out may have been applied: it is not sent again
+        RestartHost();
+        Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => server.AS_ApplyUpdates("dmEmpleados", "delta", -1, out errorCount, ref owner)).Message);
     }
 
     [Fact]
@@ -150,6 +153,9 @@ public class KBpAboExTests : IDisposable
         Assert.Equal(1, server.EjecutarSQL(new object[] { "select 1" }, out data, out error));
         Assert.Equal(new object[] { "select 1" }, data);
         Assert.Equal("", error);
+        // a statement that timed out may have run: it is not run again
+        RestartHost();
+        Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "select 1" }, out data, out error)).Message);
     }
 
     [Fact]
@@ -182,7 +188,7 @@ public class KBpAboExTests : IDisposable
         RestartHost();
         object data;
         string error;
-        Assert.Equal(1, server.EjecutarSQL(new object[] { "q" }, out data, out error));
+        Assert.Equal(1, server.Progreso(new object[] { "q" }, out data, out error));
         Assert.Equal(3, calls.ToString().Split(new[] { "ProgramLogin(ana)" }, StringSplitOptions.None).Length - 1);
     }
 

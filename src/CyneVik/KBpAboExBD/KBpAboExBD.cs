@@ -94,14 +94,9 @@ namespace KBpAboExBD
                 else
                     return obj;
             }
-            catch (TimeoutException)
+            catch (TimeoutException forgotten)
             {
-                InicializaServer();
-                object obj = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj == null)
-                    return DBNull.Value;
-                else
-                    return obj;
+                throw new COMException(forgotten.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -516,14 +511,9 @@ namespace KBpAboExBD
                 pDataOUT = pObj2;
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException forgotten)
             {
-                InicializaServer();
-                var pObj = (Object[])pDataIN;
-                Object[] pObj2;
-                int result = this.com.EjecutarSQL(pObj, out pObj2, out pStError);
-                pDataOUT = pObj2;
-                return result;
+                throw new COMException(forgotten.GetType().FullName + "  " + Message);
             }
             catch (System.Exception y)
             {
