@@ -22,7 +22,7 @@ namespace KBpAboExWCF
         public static ServiceHost Host(int port, string service, params string[] providers)
         {
             var host = new ServiceHost(new KBpAboExService(providers));
-            host.AddServiceEndpoint(typeof(IKBpAboExWCF), new NetTcpBinding(SecurityMode.None),
+            host.AddServiceEndpoint(typeof(IKBpAboExWCF), new NetTcpBinding(SecurityMode.Transport),
                 "net.tcp://localhost:" + port + "/" + service);
             host.Open();
             return host;

@@ -9,7 +9,7 @@ namespace KactusDiscovery
         /// <param name="service">The service's name on that server.</param>
         public ServiceWrapper(string server, string service)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport),
                 new EndpointAddress("net.tcp://" + server + "/" + service));
             Channel = factory.CreateChannel();
         }
