@@ -11,7 +11,7 @@ namespace KBpAboExBD
     [ComVisible(true)]
     public interface IKBpAboEx
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
@@ -46,8 +46,8 @@ namespace KBpAboExBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_service;
 
         public KBpAboEx()
         {
@@ -55,7 +55,7 @@ namespace KBpAboExBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             // a lost connection comes back from ProgramLogin as 0 with the data 0: the login failed too
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
             {
@@ -63,11 +63,11 @@ namespace KBpAboExBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<IKBpAboExWCF> client = new ServiceWrapper<IKBpAboExWCF>(valueA, valueB);
+            g_server = server;
+            g_service = service;
+            ServiceWrapper<IKBpAboExWCF> client = new ServiceWrapper<IKBpAboExWCF>(server, service);
             this.com = client.Channel;
         }
 
