@@ -94,9 +94,9 @@ namespace KBpAboExBD
                 else
                     return obj;
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -182,13 +182,13 @@ namespace KBpAboExBD
                 InicializaServer();
                 return this.com.AS_DataRequest(ProviderName, pObj);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + y.Message);
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -207,13 +207,13 @@ namespace KBpAboExBD
                 InicializaServer();
                 return this.com.AS_GetProviderNames();
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + y.Message);
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -232,13 +232,13 @@ namespace KBpAboExBD
                 InicializaServer();
                 return this.com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + y.Message);
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -257,13 +257,13 @@ namespace KBpAboExBD
                 InicializaServer();
                 return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + Message );
+                throw new COMException(timeout.GetType().FullName + Message );
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + y.Message);
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -282,13 +282,13 @@ namespace KBpAboExBD
             {
                 throw new COMException(ComEx.Message);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + Message );
+                throw new COMException(timeout.GetType().FullName + Message );
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + y.Message);
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -313,15 +313,15 @@ namespace KBpAboExBD
                 p_txtError = ComEx.Message;
                 return 0;
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
                 p_data_out = 0;
-                p_txtError = forgotten.Message;
+                p_txtError = timeout.Message;
                 return 0;
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.Message);
+                throw new COMException(e.Message);
             }
         }
 
@@ -351,13 +351,13 @@ namespace KBpAboExBD
             {
                 throw new COMException(ComEx.GetType().FullName + Message);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + Message);
+                throw new COMException(timeout.GetType().FullName + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + y.Message);
+                throw new COMException(e.GetType().FullName + e.Message);
             }
         }
 
@@ -375,13 +375,13 @@ namespace KBpAboExBD
             {
                 throw new COMException(ComEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + "  " + y.Message);
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -400,13 +400,13 @@ namespace KBpAboExBD
             {
                 throw new COMException(ComEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + "  " + y.Message);
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -427,13 +427,13 @@ namespace KBpAboExBD
             {
                 throw new COMException(ComEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + "  " + y.Message);
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -453,13 +453,13 @@ namespace KBpAboExBD
             {
                 throw new COMException(ComEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + "  " + y.Message);
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -478,13 +478,13 @@ namespace KBpAboExBD
             {
                 throw new COMException(ComEx.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + "  " + y.Message);
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -511,13 +511,13 @@ namespace KBpAboExBD
                 pDataOUT = pObj2;
                 return result;
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
-                throw new COMException(forgotten.GetType().FullName + "  " + Message);
+                throw new COMException(timeout.GetType().FullName + "  " + Message);
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + "  " + y.Message);
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -553,9 +553,9 @@ namespace KBpAboExBD
                 pDataOut = pObj2;
                 return result;
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + "  " + y.Message);
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
@@ -579,15 +579,15 @@ namespace KBpAboExBD
                 pStError = ComEx.Message;
                 return 0;
             }
-            catch (TimeoutException forgotten)
+            catch (TimeoutException timeout)
             {
                 pDataOut = 0;
-                pStError = forgotten.Message;
+                pStError = timeout.Message;
                 return 0;
             }
-            catch (System.Exception y)
+            catch (System.Exception e)
             {
-                throw new COMException(y.GetType().FullName + "  " + y.Message);
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
