@@ -67,8 +67,7 @@ namespace KBpAboExBD
         {
             g_server = server;
             g_service = service;
-            ServiceWrapper<IKBpAboExWCF> client = new ServiceWrapper<IKBpAboExWCF>(server, service);
-            this.com = client.Channel;
+            this.com = new ServiceWrapper<IKBpAboExWCF>(server, service).Channel;
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -297,10 +296,9 @@ namespace KBpAboExBD
             try
             {
                 g_data_in = p_data_in;
-                var pObj2 = (Object[])p_data_in;
-                Object[] pObj3;
-                int result = this.com.ProgramLogin(pObj2, out pObj3, out p_txtError);
-                p_data_out = pObj3;
+                Object[] dataOut;
+                int result = this.com.ProgramLogin((Object[])p_data_in, out dataOut, out p_txtError);
+                p_data_out = dataOut;
                 return result;
             }
             catch (FaultException fault)
@@ -338,9 +336,9 @@ namespace KBpAboExBD
 
             try
             {
-                object[] pObj1;
-                int intRes = this.com.Generic(pObj, out pObj1);
-                pDataOUT = pObj1;
+                object[] dataOut;
+                int intRes = this.com.Generic(pObj, out dataOut);
+                pDataOUT = dataOut;
                 return intRes;
             }
             catch (FaultException fault)
@@ -414,10 +412,9 @@ namespace KBpAboExBD
         {
             try
             {
-                var pObj = (Object[])pArrPrograma;
-                Object[] pObj2;
-                this.com.BuscarPathProgramaArreglo(pObj, pStParams, pStTipUsua, pStCodUsua, out pObj2);
-                pDataOUT = pObj2;
+                Object[] dataOut;
+                this.com.BuscarPathProgramaArreglo((Object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out dataOut);
+                pDataOUT = dataOut;
             }
             catch (System.ServiceModel.FaultException fault)
             {
@@ -441,9 +438,7 @@ namespace KBpAboExBD
         {
             try
             {
-                var pObj = (Object[])pDataIN;
-                int intOk = this.com.GenerarRMT(pObj);
-                return intOk;
+                return this.com.GenerarRMT((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException fault)
             {
@@ -467,8 +462,7 @@ namespace KBpAboExBD
         {
             try
             {
-                var pObj = (Object[])pDataIN;
-                this.com.AsignaEmpresa(pObj);
+                this.com.AsignaEmpresa((Object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException fault)
             {
@@ -492,10 +486,9 @@ namespace KBpAboExBD
         {
             try
             {
-                var pObj = (Object[])pDataIN;
-                Object[] pObj2;
-                int result = this.com.EjecutarSQL(pObj, out pObj2, out pStError);
-                pDataOUT = pObj2;
+                Object[] dataOut;
+                int result = this.com.EjecutarSQL((Object[])pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
                 return result;
             }
             catch (System.ServiceModel.FaultException fault)
@@ -505,10 +498,9 @@ namespace KBpAboExBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var pObj = (Object[])pDataIN;
-                Object[] pObj2;
-                int result = this.com.EjecutarSQL(pObj, out pObj2, out pStError);
-                pDataOUT = pObj2;
+                Object[] dataOut;
+                int result = this.com.EjecutarSQL((Object[])pDataIN, out dataOut, out pStError);
+                pDataOUT = dataOut;
                 return result;
             }
             catch (TimeoutException timeout)
@@ -525,10 +517,9 @@ namespace KBpAboExBD
         {
             try
             {
-                var pObj = (Object[])pDataIn;
-                Object[] pObj2;
-                int result = this.com.Progreso(pObj, out pObj2, out pStError);
-                pDataOut = pObj2;
+                Object[] dataOut;
+                int result = this.com.Progreso((Object[])pDataIn, out dataOut, out pStError);
+                pDataOut = dataOut;
                 return result;
             }
             catch (System.ServiceModel.FaultException fault)
@@ -538,19 +529,17 @@ namespace KBpAboExBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var pObj = (Object[])pDataIn;
-                Object[] pObj2;
-                int result = this.com.Progreso(pObj, out pObj2, out pStError);
-                pDataOut = pObj2;
+                Object[] dataOut;
+                int result = this.com.Progreso((Object[])pDataIn, out dataOut, out pStError);
+                pDataOut = dataOut;
                 return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var pObj = (Object[])pDataIn;
-                Object[] pObj2;
-                int result = this.com.Progreso(pObj, out pObj2, out pStError);
-                pDataOut = pObj2;
+                Object[] dataOut;
+                int result = this.com.Progreso((Object[])pDataIn, out dataOut, out pStError);
+                pDataOut = dataOut;
                 return result;
             }
             catch (System.Exception e)
@@ -563,10 +552,9 @@ namespace KBpAboExBD
         {
             try
             {
-                var pObj = (Object[])pDataIn;
-                Object[] pObj2;
-                int result = this.com.Procesar(pObj, out pObj2, out pStError);
-                pDataOut = pObj2;
+                Object[] dataOut;
+                int result = this.com.Procesar((Object[])pDataIn, out dataOut, out pStError);
+                pDataOut = dataOut;
                 return result;
             }
             catch (System.ServiceModel.FaultException fault)
